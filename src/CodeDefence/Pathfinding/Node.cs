@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace CodeDefence.Pathfinding
+{
+    public class Node : IHeapItem<Node>
+    {
+        public bool walkable;
+        public Vector3 worldPosition;
+        public int gridX;
+        public int gridY;
+        public int gCost;
+        public int hCost;
+        public Node parent;
+
+        public int fCost
+        {
+            get { return gCost + hCost; }
+        }
+
+        public int HeapIndex { get; set; }
+
+        // Negative when this node comes first: lower fCost, then lower hCost.
+        public int CompareTo(Node other)
+        {
+            int compare = fCost.CompareTo(other.fCost);
+            return compare != 0 ? compare : hCost.CompareTo(other.hCost);
+        }
+    }
+}
