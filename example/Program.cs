@@ -130,6 +130,8 @@ namespace CodeDefence.Example
                     Console.WriteLine(text.name + ": " + text.text);
             }
             Console.WriteLine("Buttons: " + string.Join(" ", buttons));
+            if (Camera.main != null)
+                Console.WriteLine("Camera at " + Camera.main.transform.position);
             foreach (EnemyUnit enemy in UnityEngine.Object.FindObjectsOfType<EnemyUnit>())
             {
                 Console.WriteLine("Enemy " + enemy.name + ": health " + enemy.currentHealth.ToString("0.#", CultureInfo.InvariantCulture) + "/" + enemy.maxHealth);

@@ -84,7 +84,7 @@ namespace CodeDefence.Example
             }
             Button creditsNextBack = MakeButton("CreditsNextBack", creditsPanel, credits.CreditsNextBackButtonPressed, "Next");
             MakeButton("CloseCredits", creditsPanel, credits.ClosePanel, "Close");
-            Wire(credits, ("nextBackButtonText", creditsNextBack.GetComponentInChildren<Text>()), ("backgroundPanel", background),
+            Wire(credits, ("nextBackButtonText", creditsNextBack.transform.GetChild(0).GetComponent<Text>()), ("backgroundPanel", background),
                 ("creditsPages", new[] { creditsPage1, creditsPage2 }));
 
             // Settings: the four quality buttons and a close button.
