@@ -92,7 +92,6 @@ public class Material : Object
 {
     readonly Dictionary<string, Vector3> vectors = new();
     public void SetVector(string name, Vector3 value) => vectors[name] = value;
-    public Vector3 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : Vector3.zero;
 }
 
 public class Canvas : Behaviour

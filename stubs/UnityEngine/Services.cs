@@ -57,10 +57,8 @@ public static class PlayerPrefs
     internal static void Use(string file) { path = file; values = null; }
 
     public static bool HasKey(string key) => Values.ContainsKey(key);
-    public static int GetInt(string key) => GetInt(key, 0);
-    public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out int v) ? v : defaultValue;
+    public static int GetInt(string key) => Values.TryGetValue(key, out int v) ? v : 0;
     public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-    public static void DeleteAll() { Values.Clear(); Save(); }
 
     public static void Save()
     {

@@ -14,7 +14,7 @@ public class Transform : Component, IEnumerable
     internal Transform par;
     internal readonly List<Transform> kids = new List<Transform>();
 
-    public Transform parent { get => par; set => SetParent(value); }
+    public Transform parent => par;
     public int childCount => kids.Count;
     public Transform GetChild(int index) => kids[index];
     public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
@@ -34,7 +34,6 @@ public class Transform : Component, IEnumerable
         set => localRotation = par == null ? value : Quaternion.Inverse(par.rotation) * value;
     }
 
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 forward => rotation * Vector3.forward;
 
     public void SetParent(Transform parent)
