@@ -104,9 +104,6 @@ namespace CodeDefence.Units
             // Clamped to 0..maxHealth, so a negative amount heals only up to full.
             currentHealth = Mathf.Clamp(currentHealth -= newDamage, 0, maxHealth);
 
-            // Check if the enemy has died
-            CheckDeath();
-
             // Trigger the unit hp bar to update
             if (damageTaken != null)
             {
@@ -135,6 +132,9 @@ namespace CodeDefence.Units
                 takeResidualDamage = TakeResidualDamage(newDamage);
                 StartCoroutine(takeResidualDamage);
             }
+
+            // Check if the enemy has died, last, so that a killing hit's timers end with the rest
+            CheckDeath();
         }
 
         public void HitEndTarget()

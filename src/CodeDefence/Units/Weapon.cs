@@ -347,10 +347,10 @@ namespace CodeDefence.Units
         private void AttackWithRadiation()
         {
             // Every listed target takes full damagePerHit. Each entry must be non-null for
-            // GetComponent.
+            // GetComponent. The list is walked from its end, as a kill takes its target out of it.
             if (playerTurret.turret.targets != null)
             {
-                for (int i = 0; i < playerTurret.turret.targets.Count; i++)
+                for (int i = playerTurret.turret.targets.Count - 1; i >= 0; i--)
                 {
                     IDamageable damageableTarget = playerTurret.turret.targets[i].GetComponent<IDamageable>();
                     if (damageableTarget != null)
