@@ -17,12 +17,10 @@ namespace CodeDefence.Tests
         /* Main menu */
 
         [Fact]
-        public void Launch_loads_defaults_shrinks_panels_and_spawns_digits()
+        public void Launch_shrinks_panels_and_spawns_digits()
         {
+            // The saved defaults are checked in RuleTests.
             using Game game = new Game();
-            foreach (string key in new[] { "SettingsQuality", "SettingsFPS", "SettingsAudioSFX", "SettingsAudioMusic", "OnetimeTutorialCompleted", "OnetimeFPSWarningAccepted" })
-                Assert.True(PlayerPrefs.HasKey(key), key);
-            Assert.Equal(1, PlayerPrefs.GetInt("OnetimeQualityAutoset"));
             Assert.False(game.Button("Play").interactable);
             // The safe area is 264 px narrower and 63 px shorter: half of each comes off every panel.
             RectTransform settingsRect = Game.Get<RectTransform>(Game.Find<MainMenuManager>(), "settingsPanelRect");

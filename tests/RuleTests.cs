@@ -278,7 +278,7 @@ namespace CodeDefence.Tests
             {
                 for (float t = 0; t <= 1; t += 0.01f)
                 {
-                    Vector3 p = Vector3.Lerp(from, to, t);
+                    Vector3 p = from + (to - from) * t;
                     Assert.False(Mathf.Abs(p.x) <= 1 && Mathf.Abs(p.z) <= 15, "segment " + from + " > " + to + " crosses the wall");
                 }
                 from = to;

@@ -83,7 +83,7 @@ public class Renderer : Component
 {
     public bool enabled = true;
     Material mat;
-    public Material material { get => mat ??= new Material(); set => mat = value; }
+    public Material material => mat ??= new Material();
 }
 
 public class MeshRenderer : Renderer { }

@@ -210,12 +210,6 @@ internal static class Engine
             g.transform.Reparent(null);
             Mark(g);
         }
-        else if (o is Component c)
-        {
-            if (c is Transform) return;
-            c.dead = true;
-            c.go.comps.Remove(c);
-        }
         else o.dead = true;
     }
 

@@ -16,11 +16,7 @@ public class Object
     internal bool dead;
     internal readonly int id = ++Engine.ids;
 
-    public string name
-    {
-        get => this is Component c ? c.gameObject.nm : nm;
-        set { if (this is Component c) c.gameObject.nm = value; else nm = value; }
-    }
+    public string name => this is Component c ? c.gameObject.nm : nm;
 
     static bool Null(Object o) => (object)o == null || o.dead;
     public static bool operator ==(Object a, Object b) => Null(a) ? Null(b) : !Null(b) && ReferenceEquals(a, b);
@@ -29,11 +25,6 @@ public class Object
     public override bool Equals(object other) => other is Object o ? this == o : other == null && dead;
     public override int GetHashCode() => id;
 
-    public static T Instantiate<T>(T original) where T : Object
-    {
-        var go = original as GameObject ?? ((Component)(Object)original).gameObject;
-        return (T)Engine.Clone(go, null, go.transform.position, go.transform.rotation)[original];
-    }
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) => Instantiate(original, position, rotation, null);
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent) =>
         (GameObject)Engine.Clone(original, parent, position, rotation)[original];
@@ -57,7 +48,6 @@ public sealed class GameObject : Object
     internal readonly List<Component> comps = new List<Component>();
     internal bool active = true, live, prefab, keep;
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name, params Type[] components)
     {
         nm = name;
@@ -130,7 +120,7 @@ public class Component : Object
     internal GameObject go;
     public GameObject gameObject => go;
     public Transform transform => go.transform;
-    public string tag { get => go.tag; set => go.tag = value; }
+    public string tag => go.tag;
     public T GetComponent<T>() => go.GetComponent<T>();
     public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
