@@ -182,6 +182,9 @@ namespace CodeDefence.Tests
             enemy.TakeDamage(30, GameManager.AttackTypes.Electricity, false);
             Assert.Equal((0f, 300 + enemy.killValue), (enemy.currentHealth, manager.currentCoins));
             Assert.False(enemy.enabled || enemy.GetComponent<BoxCollider>().enabled);
+            // Hit again during its death animation, it neither pays again nor starts a timer.
+            enemy.TakeDamage(20, GameManager.AttackTypes.Electricity, false);
+            Assert.Equal(300 + enemy.killValue, manager.currentCoins);
             game.Wait(2);
             Assert.False(enemy);
             Assert.Equal(300 + enemy.killValue, manager.currentCoins);
@@ -207,6 +210,25 @@ namespace CodeDefence.Tests
             Assert.NotSame(hits[0].unit, hits[6].unit);
             Assert.Equal(10, hits[6].damage, 0.01);
             Assert.Equal(13.5, hits[7].damage, 0.01);
+        }
+
+        [Fact]
+        public void Laser_plays_every_beam_and_its_sound_again_when_its_target_comes_back()
+        {
+            using Game game = Level();
+            EnemyUnit a = Enemy(game, -5, 3);
+            Weapon weapon = Build(game, "Beam").GetComponentInChildren<Weapon>();
+            ParticleSystem[] beams = { Game.Get<ParticleSystem[]>(weapon, "particleSystems")[0], new GameObject("Beam2").AddComponent<ParticleSystem>() };
+            Game.Set(weapon, "particleSystems", beams);
+            AudioSource sound = weapon.GetComponent<PlayerTurret>().audioSource;
+            game.Wait(1);
+            Assert.True(sound.isPlaying);
+            a.transform.position = new Vector3(-5, 0, -30);
+            game.Wait(0.5f);
+            Assert.False(beams[0].isPlaying || sound.isPlaying);
+            a.transform.position = new Vector3(-5, 0, 3);
+            game.Wait(0.3f);
+            Assert.True(beams[0].isPlaying && beams[1].isPlaying && sound.isPlaying);
         }
 
         [Fact]

@@ -84,6 +84,13 @@ namespace CodeDefence.Units
 
         public void TakeDamage(float damageAmount, GameManager.AttackTypes attackType, bool isResidualDamage)
         {
+            // CheckDeath disables a dead unit, which stays for its death animation: later hits
+            // must not start timers or report its death again.
+            if (!enabled)
+            {
+                return;
+            }
+
             float newDamage = damageAmount;
 
             // Residual ticks skip the multiplier because the amount passed in is already scaled.

@@ -185,8 +185,9 @@ namespace CodeDefence.Units
 				}
 
 				currentTarget = target.transform;
-				// Subscribes again even if this enemy was already subscribed when it was added to
-				// targets.
+				// Unsubscribes first, so an enemy already subscribed when it was added to targets
+				// stays subscribed once and leaving range unsubscribes it.
+				currentTarget.GetComponent<EnemyUnit>().enemyKilled -= EnemyKilled;
 				currentTarget.GetComponent<EnemyUnit>().enemyKilled += EnemyKilled;
 
 			} else
@@ -230,6 +231,11 @@ namespace CodeDefence.Units
 			parentSpawnPoint.turretSpawned = false;
 			uiManager.UpgradesPanelDeactivate();
 			uiManager.TurretPanelActivate();
+			// The enemies in range no longer report their deaths to the removed turret.
+			foreach (Collider coll in targets)
+			{
+				coll.GetComponent<EnemyUnit>().enemyKilled -= EnemyKilled;
+			}
 			Destroy(gameObject);
 		}
 

@@ -298,6 +298,11 @@ namespace CodeDefence.Units
                         SetLaserSoundPitch(GetLaserSoundPitch() + 0.1f);
                 }
 
+                // The sound stops with the particles when the target leaves range or aim, so it
+                // starts again with them when the same target comes back.
+                if (laserParticlesFiring == false && AudioManager.instance.sfxEnabled)
+                    PlayWeaponSound();
+
                 // Damage is dealt on every laser attack, including after the visual boost has
                 // stopped at 3.
                 IDamageable damageableTarget = playerTurret.turret.currentTarget.GetComponent<IDamageable>();
@@ -429,11 +434,10 @@ namespace CodeDefence.Units
             {
                 if (playerTurret.turret.damageType == GameManager.AttackTypes.Laser)
                 {
-                    // Once set, further shots do not replay the laser. Only
+                    // Once set after the loop, further shots do not replay the laser. Only
                     // UpdateLaserParticleSystem clears it.
                     if (laserParticlesFiring == false)
                     {
-                        laserParticlesFiring = true;
                         laserLight.enabled = true;//Enable light and even though particle play multiple times will only enable effect once due to check above
                         particleSystems[i].Play();
                     }
@@ -441,6 +445,8 @@ namespace CodeDefence.Units
                 else //Normal particles
                     particleSystems[i].Play();
             }
+            if (playerTurret.turret.damageType == GameManager.AttackTypes.Laser)
+                laserParticlesFiring = true;
         }
 
         /// <summary>
