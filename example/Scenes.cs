@@ -43,7 +43,8 @@ namespace CodeDefence.Example
             new GameObject("LoadingManager").AddComponent<LoadingManager>();
 
             GameObject canvas = Ui("Canvas", null, 2436, 1125);
-            canvas.AddComponent<Canvas>();
+            // Scaled with the screen, as a canvas scaler with a 2436x1125 reference would.
+            canvas.AddComponent<Canvas>().scaleFactor = Screen.height / 1125f;
             MainMenuManager mainMenu = canvas.AddComponent<MainMenuManager>();
             GameObject matrixContainer = Ui("MatrixText", canvas, 2436, 1125);
             GameObject digit = Ui("MatrixDigit", null, 40, 60);
@@ -168,7 +169,7 @@ namespace CodeDefence.Example
 
             // The HUD.
             GameObject hud = Ui("HUD", null, 2436, 1125);
-            hud.AddComponent<Canvas>();
+            hud.AddComponent<Canvas>().scaleFactor = Screen.height / 1125f;
             UIManager uiManager = hud.AddComponent<UIManager>();
             QuestionPanelManager questionPanelManager = hud.AddComponent<QuestionPanelManager>();
             Text coins = Ui("CoinsText", hud).AddComponent<Text>();

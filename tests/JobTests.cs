@@ -26,6 +26,11 @@ namespace CodeDefence.Tests
             RectTransform settingsRect = Game.Get<RectTransform>(Game.Find<MainMenuManager>(), "settingsPanelRect");
             Assert.Equal(new Vector2(1800 - 132, 900 - 31.5f), settingsRect.sizeDelta);
             Assert.Equal(4, GameObject.Find("MatrixText").transform.childCount);
+            // A phone of twice the density scales its canvas by two: the same canvas units come off.
+            Host.SetScreen(4872, 2250, new Rect(264, 126, 4344, 2124), ScreenOrientation.LandscapeLeft);
+            game.Launch();
+            settingsRect = Game.Get<RectTransform>(Game.Find<MainMenuManager>(), "settingsPanelRect");
+            Assert.Equal(new Vector2(1800 - 132, 900 - 31.5f), settingsRect.sizeDelta);
         }
 
         [Fact]
@@ -46,6 +51,11 @@ namespace CodeDefence.Tests
         {
             using Game game = new Game();
             game.Click("Tutorial");
+            game.Click("Next");
+            game.Click("CloseTutorial");
+            game.Wait(0.6f);
+            game.Click("Tutorial");
+            Assert.Null(GameObject.Find("TutorialPage2"));
             game.Click("Next");
             game.Click("Back");
             game.Click("Next");
@@ -114,6 +124,10 @@ namespace CodeDefence.Tests
             Host.SetScreen(2436, 1125, new Rect(132, 63, 2172, 1062), ScreenOrientation.LandscapeRight);
             game.Wait(0.6f);
             Assert.Equal(700 + 264 / 4, questionPanel.sizeDelta.x);
+            // On a phone of twice the density the bottom panels grow by the same canvas units.
+            Host.SetScreen(4872, 2250, new Rect(264, 126, 4344, 2124), ScreenOrientation.LandscapeLeft);
+            game.Load(Scenes.Levels[0]);
+            Assert.Equal(300 + 63, ((RectTransform)GameObject.Find("UpgradesFrame").transform).sizeDelta.y);
         }
 
         [Fact]

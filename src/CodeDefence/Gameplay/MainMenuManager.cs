@@ -286,14 +286,14 @@ namespace CodeDefence.Gameplay
         /// <summary>
         /// Half of the area lost to notches or rounded corners on each axis. Example: a 2436 wide
         /// screen with a 2250 wide safe area gives (2436 - 2250) / 2 = 93, and each panel loses 93
-        /// from its width delta.
+        /// from its width delta at a canvas scale factor of 1.
         /// </summary>
         private void SetSafeZoneOffsets()
         {
-            // Screen values are in pixels, while sizeDelta is in canvas units, so no scale factor
-            // is applied here.
-            safeZoneXOffset = (Screen.width - Screen.safeArea.width) / 2;
-            safeZoneYOffset = (Screen.height - Screen.safeArea.height) / 2;
+            // Screen values are in pixels, while sizeDelta is in canvas units, so the offsets are
+            // divided by the canvas scale factor.
+            safeZoneXOffset = (Screen.width - Screen.safeArea.width) / 2 / canvas.scaleFactor;
+            safeZoneYOffset = (Screen.height - Screen.safeArea.height) / 2 / canvas.scaleFactor;
             // Called once from Awake; calling it again would shrink the panels a second time.
             levelSelectRect.sizeDelta = new Vector2(levelSelectRect.sizeDelta.x - safeZoneXOffset , levelSelectRect.sizeDelta.y - safeZoneYOffset);
             tutorialPanelRect.sizeDelta = new Vector2(tutorialPanelRect.sizeDelta.x - safeZoneXOffset , tutorialPanelRect.sizeDelta.y - safeZoneYOffset);

@@ -24,7 +24,8 @@ namespace CodeDefence.Gameplay
 
 		public void OpenPanel()
 		{
-			// Resets to the first page, because the panel may have been closed from the last page.
+			// Resets to the first page, because the panel may have been closed from a later page.
+			tutorialPages[1].SetActive(false);
 			tutorialPages[2].SetActive(false);
 			tutorialPages[0].SetActive(true);
 
@@ -92,13 +93,13 @@ namespace CodeDefence.Gameplay
 			}
 			else if (tutorialPages[2].activeSelf == true)
 			{
-				AudioManager.instance.PlaySoundClickBack();
 				// Completion is recorded only once, however many times the tutorial is finished.
 				if (mainMenuManager.tutorialCompleted != true)
 				{
 					mainMenuManager.TutorialCompleted();
 				}
-				// Passing false also hides the background panel when the tutorial closes.
+				// Passing false also hides the background panel when the tutorial closes. ClosePanel
+				// plays the back click.
 				ClosePanel(false);
 			}
 		}

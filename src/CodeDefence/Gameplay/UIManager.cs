@@ -98,10 +98,11 @@ namespace CodeDefence.Gameplay
             screenOrientation = Screen.orientation;
 
             // Screen.width minus the safe area width is the total inset of both sides together,
-            // and this overwrites any value set in the Inspector. It must run before
-            // SetSafeZoneOffsets, which reads both offsets.
-            safeZoneXOffset = Screen.width - Screen.safeArea.width;
-            safeZoneYOffset = Screen.height - Screen.safeArea.height;
+            // in pixels, so it is divided by the canvas scale factor to give canvas units. This
+            // overwrites any value set in the Inspector. It must run before SetSafeZoneOffsets,
+            // which reads both offsets.
+            safeZoneXOffset = (Screen.width - Screen.safeArea.width) / turretPanelRect.GetComponentInParent<Canvas>().scaleFactor;
+            safeZoneYOffset = (Screen.height - Screen.safeArea.height) / turretPanelRect.GetComponentInParent<Canvas>().scaleFactor;
             
             PopulateDefaultTurretInfo();
             SetSafeZoneOffsets();
@@ -205,6 +206,7 @@ namespace CodeDefence.Gameplay
             if (screenOrientation == ScreenOrientation.LandscapeRight)
             {
                 UpdateButtonSize();
+                questionPanelContainerRect.anchoredPosition = questionPanelConRectOriginalPos; // Back to default, unchanged.
                 questionPanelRect.sizeDelta = new Vector2((questionPanelOriginalSize.x + (safeZoneXOffset / 4)), questionPanelOriginalSize.y);  // Size settings are the width of the bar, plus the application of safe zone offset.
                 questionDetailsContainerRect.anchoredPosition = new Vector2((questionDetailsConRectOriginalPos.x - (safeZoneXOffset / 4)), questionDetailsConRectOriginalPos.y); // Position is the adjustment to the left from the overall panels original position.
                 questionDetailsContainerRect.sizeDelta = new Vector2(questionDetailsConRectOriginalSize.x - (safeZoneXOffset / 2), questionDetailsConRectOriginalSize.y);  // Size settings are the width of the panel, minus the application of safe zone offset.
