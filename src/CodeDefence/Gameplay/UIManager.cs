@@ -356,7 +356,7 @@ namespace CodeDefence.Gameplay
 
             // Disarms a pending refund confirmation so that pressing Refund after an upgrade
             // starts the two-press sequence again.
-            ResetButtonUnconfirmed();
+            RefundButtonUnconfirmed();
             
             if (gameManager.selectedSpawnPoint != null && gameManager.selectedSpawnPoint.GetComponent<SpawnPoint>().turretSpawned == true)
             {
@@ -374,13 +374,13 @@ namespace CodeDefence.Gameplay
                 if (turretRefundConfirm == false)
                 {
                     AudioManager.instance.PlaySoundClickWarning();
-                    ResetButtonConfirmed();
+                    RefundButtonConfirmed();
                 }
                 else
                 {
                     AudioManager.instance.PlaySoundClickBack();
                     gameManager.selectedSpawnPoint.GetComponent<SpawnPoint>().childTurret.GetComponent<Turret>().RefundTurret();
-                    ResetButtonUnconfirmed();
+                    RefundButtonUnconfirmed();
                 }
             }
         }
@@ -546,7 +546,7 @@ namespace CodeDefence.Gameplay
 
         public void SpawnButtonShow() => spawnButton.SetActive(true);
 
-        public void ResetButtonConfirmed()
+        public void RefundButtonConfirmed()
         {
             turretRefundConfirm = true;
             refundButton.GetComponent<Image>().color = buttonConfirmColour;
@@ -554,7 +554,7 @@ namespace CodeDefence.Gameplay
             refundButton.GetComponentInChildren<Text>().text = "Confirm";
         }
 
-        public void ResetButtonUnconfirmed()
+        public void RefundButtonUnconfirmed()
         {
             turretRefundConfirm = false;
             refundButton.GetComponent<Image>().color = buttonNormalColour;
@@ -574,7 +574,7 @@ namespace CodeDefence.Gameplay
         public void UpgradesPanelDeactivate()
         {
             upgradesPanel.SetActive(false);
-            ResetButtonUnconfirmed();
+            RefundButtonUnconfirmed();
         }
 
         public void UpdateTurretStatsText()
