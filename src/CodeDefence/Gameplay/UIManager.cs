@@ -144,7 +144,7 @@ namespace CodeDefence.Gameplay
             turretAssaultButton.color = selectedColour;
             turretPanelCostAmount.text = defaultTurret.purchaseCost.ToString();
             turretPanelDamageType.text = defaultTurret.damageType.ToString();
-            turretPanelDescription.text = defaultTurret.turretDescription.ToString();
+            turretPanelDescription.text = defaultTurret.turretDescription;
         }
         #endregion
 
@@ -211,7 +211,7 @@ namespace CodeDefence.Gameplay
                 questionDetailsContainerRect.anchoredPosition = new Vector2((questionDetailsConRectOriginalPos.x - (safeZoneXOffset / 4)), questionDetailsConRectOriginalPos.y); // Position is the adjustment to the left from the overall panels original position.
                 questionDetailsContainerRect.sizeDelta = new Vector2(questionDetailsConRectOriginalSize.x - (safeZoneXOffset / 2), questionDetailsConRectOriginalSize.y);  // Size settings are the width of the panel, minus the application of safe zone offset.
             }
-            else if (screenOrientation == ScreenOrientation.LandscapeLeft || screenOrientation == ScreenOrientation.LandscapeLeft)
+            else if (screenOrientation == ScreenOrientation.LandscapeLeft)
             {
                 UpdateButtonSize();
                 questionPanelContainerRect.anchoredPosition = new Vector2(questionPanelConRectOriginalPos.x + (safeZoneXOffset / 8), questionPanelConRectOriginalPos.y); // Position is the adjustment to the right from the overall panels original position.
@@ -304,7 +304,7 @@ namespace CodeDefence.Gameplay
 
             turretPanelCostAmount.text = selectedTurret.purchaseCost.ToString();
             turretPanelDamageType.text = selectedTurret.damageType.ToString();
-            turretPanelDescription.text = selectedTurret.turretDescription.ToString();
+            turretPanelDescription.text = selectedTurret.turretDescription;
 
             // This requires a spawn point to be selected, because selectedSpawnPoint is used
             // without a null check.

@@ -109,7 +109,7 @@ namespace CodeDefence.Units
             }
 
             // Clamped to 0..maxHealth, so a negative amount heals only up to full.
-            currentHealth = Mathf.Clamp(currentHealth -= newDamage, 0, maxHealth);
+            currentHealth = Mathf.Clamp(currentHealth - newDamage, 0, maxHealth);
 
             // Trigger the unit hp bar to update
             if (damageTaken != null)

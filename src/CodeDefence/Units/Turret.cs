@@ -172,8 +172,7 @@ namespace CodeDefence.Units
 		{
 			if (targets.Count > 0)
 			{
-				EnemyUnit target;
-				target = targets[0].GetComponent<EnemyUnit>();
+				EnemyUnit target = targets[0].GetComponent<EnemyUnit>();
 				foreach (var t in targets)
 				{
 					// Picks the enemy closest to the end node, and keeps the first one found on
