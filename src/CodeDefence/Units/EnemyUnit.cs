@@ -70,7 +70,6 @@ namespace CodeDefence.Units
         // Use this for initialization
         private void Start()
         {
-            // Requirement: Access an instance variable of another game object from within an inherited instance method
             gameManager = FindObjectOfType<GameManager>();
             uiManager = FindObjectOfType<UIManager>();
             endTarget = FindObjectOfType<EndTarget>();
@@ -283,7 +282,6 @@ namespace CodeDefence.Units
 
                     if (finalTargetSelected)
                     {
-                        // Requirement: Perform a series of if-state checker elements
                         if (Vector3.Distance(transform.position, endTargetTransform.position) <= despawnRangeLimit)
                         {
                             HitEndTarget();
@@ -306,8 +304,6 @@ namespace CodeDefence.Units
             }
         }
 
-        // Requirement: Perform single dimensional array iteration
-        // Requirement: Perform loops (min 1)
         public float DistanceToEndNode()
         {
             float distance = 0;
