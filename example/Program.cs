@@ -1,6 +1,6 @@
-// The start: plays Unity's part. It registers the scenes, loads the main menu, runs frames and
-// passes on the player's commands (one a line on standard input), then prints what the screen
-// shows. Commands: click NAME, tap NAME, drag DX DY, wait SECONDS, rotate ORIENTATION, quit.
+// Starts the game and plays Unity's part: it registers the scenes, loads the main menu, runs
+// frames and passes on the player's commands (one a line on standard input), then prints what
+// the screen shows. Commands: click NAME, tap NAME, drag DX DY, wait SECONDS, rotate ORIENTATION, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CodeDefence.Tests
 {
-    // The rules the jobs rest on, played through the example's scenes.
+    // The rules the features rest on, played through the example's scenes.
     public class RuleTests
     {
         private static readonly string[] Qualities = { "Low", "Mid", "High", "Ultra" };

@@ -9,8 +9,8 @@ using Xunit;
 
 namespace CodeDefence.Tests
 {
-    // One test a job, played through the example's scenes.
-    public class JobTests
+    // One test for each feature, played through the example's scenes.
+    public class FeatureTests
     {
         private const string TutorialDone = "OnetimeTutorialCompleted=1\nOnetimeQualityAutoset=1\n";
 
